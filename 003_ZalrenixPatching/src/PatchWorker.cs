@@ -152,7 +152,10 @@ namespace Zalrenix.Patching
                 resetEvent.Set();
             }, e =>
             {
-                if (!HandleError(e, onError))
+                // Only the caller's own handler takes the error; otherwise it is thrown below.
+                if (onError != null)
+                    onError(e);
+                else
                     error = e;
                 resetEvent.Set();
             });
@@ -193,6 +196,12 @@ namespace Zalrenix.Patching
                         DownloadAndApplyPatch(onCompleted, onError); break;
                     case Operation.ExtractAndUploadPatch:
                         ExtractAndUploadPatch(onCompleted, onError); break;
+                    case Operation.CreateDeltaPatch:
+                        CreateDeltaPatch(onCompleted, onError); break;
+                    case Operation.CreatePatch:
+                        CreatePatch(onCompleted, onError); break;
+                    case Operation.CreateFullPatch:
+                        CreateFullPatch(onCompleted, onError); break;
                     default:
                         throw new NotImplementedException();
                 }
@@ -393,17 +402,22 @@ namespace Zalrenix.Patching
                 else
                     onCompleted(null);
             };
-            webClient.UploadFileAsync(uri, SourcePath);
+            webClient.UploadFileAsync(uri, PatchPath);
         }
 
         void UploadFile(Action<object> onCompleted, Action<Exception> onError)
         {
+            UploadFile(SourcePath, onCompleted, onError);
+        }
+
+        void UploadFile(string path, Action<object> onCompleted, Action<Exception> onError)
+        {
             var client = GetPatchServiceClient();
             try
             {
-                using (var stream = new FileStream(SourcePath, FileMode.Open, FileAccess.Read))
+                using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
-                    client.UploadFile(Path.GetFileName(SourcePath), stream.Length, PoolName, stream);
+                    client.UploadFile(Path.GetFileName(path), stream.Length, PoolName, stream);
                 }
                 onCompleted(null);
             }
@@ -467,7 +481,25 @@ namespace Zalrenix.Patching
 
         void ExtractPatch(Action<object> onCompleted, Action<Exception> onError)
         {
+            AssertPatchBuilder();
 
+            if (string.IsNullOrEmpty(PatchPath))
+                PatchPath = Path.GetTempFileName();
+
+            try
+            {
+                DoProgressBusy(PatchingInfoText);
+
+                patchBuilder.CreateDeltaFromFiles(SourcePath, TargetPath, PatchPath, () =>
+                {
+                    DoProgressCompleted();
+                    onCompleted(0);
+                }, onError);
+            }
+            catch (Exception x)
+            {
+                HandleError(x, onError);
+            }
         }
 
         void DownloadAndApplyPatch(Action<object> onCompleted, Action<Exception> onError)
@@ -480,7 +512,37 @@ namespace Zalrenix.Patching
 
         void ExtractAndUploadPatch(Action<object> onCompleted, Action<Exception> onError)
         {
+            ExtractPatch(x =>
+            {
+                UploadPatch(onCompleted, onError);
+            }, onError);
+        }
 
+        /// <summary>
+        /// The create operations first take the service's next id as PatchId and complete with it.
+        /// </summary>
+        void CreateDeltaPatch(Action<object> onCompleted, Action<Exception> onError)
+        {
+            AssignNextPatchId(() => ExtractPatch(x => onCompleted(PatchId), onError), onError);
+        }
+
+        void CreatePatch(Action<object> onCompleted, Action<Exception> onError)
+        {
+            AssignNextPatchId(() => ExtractAndUploadPatch(x => onCompleted(PatchId), onError), onError);
+        }
+
+        void CreateFullPatch(Action<object> onCompleted, Action<Exception> onError)
+        {
+            AssignNextPatchId(() => ExtractAndUploadPatch(x => UploadFile(TargetPath, y => onCompleted(PatchId), onError), onError), onError);
+        }
+
+        void AssignNextPatchId(Action onAssigned, Action<Exception> onError)
+        {
+            GetNextPatchId(x =>
+            {
+                PatchId = (int)x;
+                onAssigned();
+            }, onError);
         }
 
         #endregion
@@ -501,6 +563,10 @@ namespace Zalrenix.Patching
             ExtractPatch,
             DownloadAndApplyPatch,
             ExtractAndUploadPatch,
+            Interactive,
+            CreateFullPatch,
+            CreatePatch,
+            CreateDeltaPatch,
         }
 
         public class OperationEventArgs : EventArgs

@@ -13,7 +13,8 @@ namespace Zalrenix.Patching.Xdelta {
 		}
 
 		public void CreateDeltaFromFiles(string sourcePath1, string sourcePath2, string deltaPath, Action onCompleted, Action<Exception> onError) {
-			RunEncoder(string.Format("-e -s {0} {1} {2}", QuoteArgument(sourcePath1), QuoteArgument(sourcePath2), QuoteArgument(deltaPath)), onCompleted, error => onError(new ApplicationException(string.Format("Error creating delta from files {0} and {1}", sourcePath1, sourcePath2), error)));
+			// -f lets the encoder overwrite an existing delta file, such as a new temporary file.
+			RunEncoder(string.Format("-e -f -s {0} {1} {2}", QuoteArgument(sourcePath1), QuoteArgument(sourcePath2), QuoteArgument(deltaPath)), onCompleted, error => onError(new ApplicationException(string.Format("Error creating delta from files {0} and {1}", sourcePath1, sourcePath2), error)));
 		}
 
 		public void AddDeltaToFile(string sourcePath, string deltaPath, string targetPath, Action onCompleted, Action<Exception> onError) {
