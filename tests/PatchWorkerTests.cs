@@ -149,19 +149,20 @@ namespace Tests
         [Fact]
         public void Errors_reach_the_error_handler()
         {
-            Exception error = null;
+            Exception unreachableError = null, missingError = null;
             var unreachable = new PatchWorker("http://127.0.0.1:" + TestSupport.FreePort(), pool, new XdeltaPatchBuilder("xdelta3"));
-            Assert.Equal(0, unreachable.PerformOperationBlocking(PatchWorker.Operation.GetLastPatchId, e => error = e));
-            Assert.NotNull(error);
+            Assert.Equal(0, unreachable.PerformOperationBlocking(PatchWorker.Operation.GetLastPatchId, e => unreachableError = e));
+            Assert.NotNull(unreachableError);
+
+            var target = LocalFile("target.txt", 1);
+            Worker(5, target: target).PerformOperationBlocking(PatchWorker.Operation.DownloadAndApplyPatch, e => missingError = e);
+            Assert.NotNull(missingError);
+            Assert.Equal(Version(1), File.ReadAllText(target));
 
             // Without a handler of the caller's own the error is thrown, even with ErrorOccurred handled.
-            var missing = Worker(5, target: LocalFile("target.txt", 1));
+            var noSource = Worker(source: Path.Combine(folder, "missing.txt"), target: target, patch: Path.Combine(folder, "p.dat"));
             var reported = 0;
-            missing.ErrorOccurred += (s, e) => reported++;
-            Assert.ThrowsAny<Exception>(() => missing.DownloadAndApplyPatch());
-            Assert.Equal(Version(1), File.ReadAllText(Path.Combine(folder, "target.txt")));
-
-            var noSource = Worker(source: Path.Combine(folder, "missing.txt"), target: Path.Combine(folder, "target.txt"), patch: Path.Combine(folder, "p.dat"));
+            noSource.ErrorOccurred += (s, e) => reported++;
             Assert.IsType<ApplicationException>(Record.Exception(() => noSource.PerformOperationBlocking(PatchWorker.Operation.ExtractPatch)));
             Assert.Equal(0, reported);
         }

@@ -492,8 +492,15 @@ namespace Zalrenix.Patching
 
                 patchBuilder.CreateDeltaFromFiles(SourcePath, TargetPath, PatchPath, () =>
                 {
-                    DoProgressCompleted();
-                    onCompleted(0);
+                    try
+                    {
+                        DoProgressCompleted();
+                        onCompleted(0);
+                    }
+                    catch (Exception x)
+                    {
+                        HandleError(x, onError);
+                    }
                 }, onError);
             }
             catch (Exception x)
