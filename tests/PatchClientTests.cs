@@ -20,15 +20,25 @@ namespace Tests
         private static readonly Type ProgramType = typeof(IniFile).Assembly.GetType("PatchClient.Program");
         private readonly string iniPath = Path.Combine(TestSupport.BaseDirectory, "PatchClient.ini");
         private readonly string folder = TestSupport.NewTempFolder();
+        private readonly string url = "http://127.0.0.1:" + TestSupport.FreePort();
+        private readonly PatchService service;
 
         public PatchClientTests()
         {
             Directory.SetCurrentDirectory(TestSupport.BaseDirectory);
+            service = new PatchService(url + "/", Path.Combine(folder, "pools"));
+            service.Start();
         }
 
         public void Dispose()
         {
+            service.Stop();
             File.Delete(iniPath);
+            CloseTraceLogs();
+        }
+
+        private static void CloseTraceLogs()
+        {
             foreach (var listener in Trace.Listeners.OfType<TextWriterTraceListener>().ToList())
             {
                 Trace.Listeners.Remove(listener);
@@ -46,7 +56,7 @@ namespace Tests
         /// A pool on the stand-in with patches 1 and 2 (versions 1 to 3 of the file); a missing
         /// patch is left out of the pool.
         /// </summary>
-        private string CreatePool(PatchService service, string url, int missingPatch = 0)
+        private string CreatePool(int missingPatch = 0)
         {
             var files = Enumerable.Range(1, 3).Select(v => Path.Combine(folder, $"v{v}.txt")).ToArray();
             for (var v = 0; v < 3; v++)
@@ -61,28 +71,24 @@ namespace Tests
             return target;
         }
 
-        private void WriteIni(string url, string target, int patchId)
+        private void WriteIni(string target)
         {
-            File.WriteAllText(iniPath, $"[Options]\r\nEnableLogging=True\r\nLogPath={Path.Combine(folder, "client.log")}\r\nServiceUrl={url}\r\nPoolName=demo\r\nPatchId={patchId}\r\nTargetPath={target}\r\n");
+            File.WriteAllText(iniPath, $"[Options]\r\nEnableLogging=True\r\nLogPath={Path.Combine(folder, "client.log")}\r\nServiceUrl={url}\r\nPoolName=demo\r\nPatchId=0\r\nTargetPath={target}\r\n");
         }
 
         private string ReadLog()
         {
-            Dispose();
+            CloseTraceLogs();
             return File.ReadAllText(Path.Combine(folder, "client.log"));
         }
 
         [Fact]
         public void Full_update_applies_every_new_patch_and_saves_the_id()
         {
-            var url = "http://127.0.0.1:" + TestSupport.FreePort();
-            var service = new PatchService(url + "/", Path.Combine(folder, "pools"));
-            service.Start();
-            var target = CreatePool(service, url);
-            WriteIni(url, target, 0);
+            var target = CreatePool();
+            WriteIni(target);
 
             Assert.Equal(0, Run("/full"));
-            service.Stop();
             Assert.Equal(PatchWorkerTests.Version(3), File.ReadAllText(target));
             Assert.Equal(2, new IniFile(iniPath).ReadInteger("Options", "PatchId", -1));
             Assert.Contains("Successfully applied 2 patch(es)", ReadLog());
@@ -91,14 +97,10 @@ namespace Tests
         [Fact]
         public void Full_update_that_fails_exits_with_1_and_keeps_the_id()
         {
-            var url = "http://127.0.0.1:" + TestSupport.FreePort();
-            var service = new PatchService(url + "/", Path.Combine(folder, "pools"));
-            service.Start();
-            var target = CreatePool(service, url, missingPatch: 1);
-            WriteIni(url, target, 0);
+            var target = CreatePool(missingPatch: 1);
+            WriteIni(target);
 
             Assert.Equal(1, Run("/full"));
-            service.Stop();
             Assert.Equal(PatchWorkerTests.Version(1), File.ReadAllText(target));
             Assert.Equal(0, new IniFile(iniPath).ReadInteger("Options", "PatchId", -1));
             var log = ReadLog();
