@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using PatchClient;
 using PatchServiceStandIn;
 using Xunit;
@@ -46,6 +50,34 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Mono's WinForms hands every completion to the first thread that made a window, and a
+        /// window's request hung when another thread had opened the connections to the stand-in.
+        /// So the windows of all tests, and the pools they use, are made on one thread, as in the
+        /// program. A run that never ends, or waits on an error message box, fails the test
+        /// instead of stopping the test run.
+        /// </summary>
+        private static readonly BlockingCollection<Action> WindowWork = StartWindowThread();
+
+        private static BlockingCollection<Action> StartWindowThread()
+        {
+            var work = new BlockingCollection<Action>();
+            new Thread(() => { foreach (var action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
+            return work;
+        }
+
+        private static T OnWindowThread<T>(Func<T> function)
+        {
+            var result = new TaskCompletionSource<T>();
+            WindowWork.Add(() =>
+            {
+                try { result.SetResult(function()); }
+                catch (Exception e) { result.SetException(e); }
+            });
+            Assert.True(result.Task.Wait(60000));
+            return result.Task.Result;
+        }
+
         private static int Run(params string[] args) => (int)TestSupport.CallPrivate(ProgramType, "Run", (object)args);
 
         private static object NewOptions() => Activator.CreateInstance(ProgramType.GetNestedType("Options", BindingFlags.NonPublic));
@@ -80,6 +112,50 @@ namespace Tests
         {
             CloseTraceLogs();
             return File.ReadAllText(Path.Combine(folder, "client.log"));
+        }
+
+        [Fact]
+        public void Operation_from_the_command_line_answers_its_result()
+        {
+            OnWindowThread(() => CreatePool());
+            var source = Path.Combine(folder, "v3.txt");
+            var target = Path.Combine(folder, "v4.txt");
+            File.WriteAllText(target, PatchWorkerTests.Version(4));
+
+            Assert.Equal(3, OnWindowThread(() => Run("/o=CreatePatch", "/u=" + url, "/f=demo", "/s=" + source, "/t=" + target)));
+            Assert.True(File.Exists(Path.Combine(folder, "pools", "demo", "Patch3.zip")));
+            Assert.Equal(-1, OnWindowThread(() => Run("/o=DownloadPatch", "/u=" + url, "/f=demo", "/i=9", "/p=" + Path.Combine(folder, "patch9.zip"))));
+        }
+
+        [Fact]
+        public void Window_runs_the_picked_operation_and_shows_the_new_id()
+        {
+            OnWindowThread(() => CreatePool());
+            var worker = new PatchWorker(url, "demo", new XdeltaPatchBuilder("xdelta3")) { SourcePath = Path.Combine(folder, "v2.txt"), TargetPath = Path.Combine(folder, "v3.txt") };
+            var patchIdText = OnWindowThread(() =>
+            {
+                var form = new PatchWorkerForm(worker);
+                Control Find(string name) => form.Controls.Find(name, false).Single();
+                var runButton = (Button)Find("runButton");
+                var text = "";
+                ((ComboBox)Find("operationComboBox")).SelectedItem = PatchWorker.Operation.CreateDeltaPatch;
+                form.Shown += (s, e) => runButton.PerformClick();
+                // The form is closed once its loop is idle: closed inside the DoEvents of the form's
+                // completion, Mono's loop loses the quit message and Application.Run never returns.
+                runButton.EnabledChanged += (s, e) => { if (runButton.Enabled) Application.Idle += CloseWhenIdle; };
+                void CloseWhenIdle(object s, EventArgs e)
+                {
+                    Application.Idle -= CloseWhenIdle;
+                    text = Find("patchIdTextBox").Text;
+                    form.Close();
+                }
+
+                Application.Run(form);
+                return text;
+            });
+
+            Assert.Equal(3, worker.PatchId);
+            Assert.Equal("3", patchIdText);
         }
 
         [Fact]
