@@ -1,4 +1,5 @@
 using System;
+using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -32,6 +33,11 @@ namespace Tests
                 File.Copy(Path.Combine(TestSupport.BaseDirectory, "Zalrenix.Extensions.ProSave.dll"), Path.Combine(folder, "Zalrenix.Extensions.ProSave.dll"));
                 File.WriteAllText(Path.Combine(folder, "Zalrenix.Extensions.ProSave.dll.config"),
                     "<configuration><appSettings><add key=\"BaseUrl\" value=\"" + BaseUrl + "\" /></appSettings></configuration>");
+                // Beside it an add-in whose IExtension is another assembly's: found by the interface
+                // name, it is no IExtension of this manager and must not spoil the list.
+                new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                    new CompilerParameters { OutputAssembly = Path.Combine(folder, "Zalrenix.Extensions.Copy.dll") },
+                    "namespace Zalrenix.Extensions { public interface IExtension { } public class CopyExtension : IExtension { } }");
                 Assert.Equal("0;", ExtensionManager.InitializeExtensionManager(folder));
             }
 

@@ -169,9 +169,11 @@ namespace Zalrenix.Extensions
         {
             try
             {
-                // Requires a public parameterless constructor; the cast result is added as is.
+                // Requires a public parameterless constructor; a type whose IExtension comes from
+                // another copy of this assembly does not cast, and is left out.
                 var extension = Activator.CreateInstance(extensionType) as IExtension;
-                extensions.Add(extension);
+                if (extension != null)
+                    extensions.Add(extension);
             }
             catch (Exception e)
             {
@@ -207,8 +209,9 @@ namespace Zalrenix.Extensions
         }
 
         /// <summary>
-        /// An add-in that exists but does not implement IOrderUploadExtension yields null here.
+        /// An add-in that exists but does not implement IOrderUploadExtension is answered with an error.
         /// </summary>
-        private static IOrderUploadExtension GetOrderUploadExtension(string extensionName) => GetExtension(extensionName) as IOrderUploadExtension;
+        private static IOrderUploadExtension GetOrderUploadExtension(string extensionName) => GetExtension(extensionName) as IOrderUploadExtension
+            ?? throw new ExtensionError("Not an order upload extension: " + extensionName);
     }
 }
