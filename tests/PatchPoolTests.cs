@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -32,7 +33,7 @@ namespace Tests
             Exception error = null;
             var done = new ManualResetEvent(false);
             operation(() => done.Set(), e => { error = e; done.Set(); });
-            done.WaitOne();
+            Assert.True(done.WaitOne(60000));
             if (error != null)
                 throw error;
         }
@@ -97,6 +98,17 @@ namespace Tests
             Assert.Throws<InvalidOperationException>(() => new PatchInfo("Patch1.ZIP"));
             var other = new PatchInfo("Other1.zip");
             Assert.Throws<InvalidOperationException>(() => other.PatchId);
+        }
+
+        [Fact]
+        public void Xdelta_output_of_any_length_is_read()
+        {
+            // An encoder that writes more than a pipe holds to each output before it fails.
+            var encoder = Path.Combine(folder, "encoder");
+            File.WriteAllText(encoder, "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' o\nhead -c 200000 /dev/zero | tr '\\0' e >&2\nexit 2\n");
+            Process.Start("chmod", "+x " + encoder).WaitForExit();
+            var error = Assert.Throws<ApplicationException>(() => Wait((completed, failed) => new XdeltaPatchBuilder(encoder).AddDeltaToFile("a", "b", "c", completed, failed)));
+            Assert.Contains(new string('e', 200000), error.InnerException.Message);
         }
 
         [Fact]

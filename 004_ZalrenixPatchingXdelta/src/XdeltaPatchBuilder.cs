@@ -68,12 +68,13 @@ namespace Zalrenix.Patching.Xdelta {
 			// Both callbacks run on a pool thread after the process ends, never on the caller's
 			// thread, and this method returns at once.
 			Task.Factory.StartNew(delegate {
-				var process = Process.Start(processInfo);
+				using var process = Process.Start(processInfo);
+				// Both outputs are read while the process runs, so neither pipe can fill and hold
+				// it up; standard output is read and dropped.
+				process.BeginOutputReadLine();
+				errorLog = process.StandardError.ReadToEnd();
 				process.WaitForExit();
 				exitCode = process.ExitCode;
-				// Standard error is read only after exit, so output that fills the pipe before
-				// exit is left unread.
-				errorLog = process.StandardError.ReadToEnd();
 			})
 			.ContinueWith(delegate(Task task) {
 				if (task.IsFaulted) {
