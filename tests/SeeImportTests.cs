@@ -43,7 +43,7 @@ namespace Tests
             Assert.Equal(new[] { "21", "21" }, lines.Select(l => (string)l.Element("AssemblyCode")));
             Assert.Equal(new[] { "FALSE", "TRUE" }, lines.Select(l => (string)l.Element("IsLocal")));
             Assert.Equal(new[] { "\"Farve=Hvid\"", "\"Tæthed=2.5\"" }, lines.Select(NoteData));
-            Assert.Null(socket.Element("Nodes").Element("TLine").Element("AssemblyCode"));
+            Assert.Null(Assert.Single(socket.Element("Nodes").Elements("TLine")).Element("AssemblyCode"));
 
             // Only the local product stays in Subjects, with the mounting codes it is used with.
             var product = project.Element("Subjects").Elements("TProduct").Single();

@@ -189,10 +189,10 @@ namespace SeeImport.Models
 
         private LegacyZalrenix.Line CreateLineFromPartNumber(LegacyZalrenix.Project project, string partNumber, string mountingCode, double quantity)
         {
-            // Whatever FindEquipment returns goes straight into EnsureProduct, which reads its
-            // fields.
+            // A part number without an equipment entry gives no line, like equipment without a
+            // reference number.
             LegacyCaddy.Equipment equipment = sourceProject.FindEquipment(partNumber);
-            return CreateLineFromEquipment(project, equipment, mountingCode, quantity);
+            return equipment == null ? null : CreateLineFromEquipment(project, equipment, mountingCode, quantity);
         }
 
         private LegacyZalrenix.Line CreateLineFromEquipment(

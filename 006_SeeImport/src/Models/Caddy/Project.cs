@@ -41,7 +41,7 @@ namespace SeeImport.Models.Caddy
                 // A root element of another type leaves obj null, and the next line then throws.
                 var obj = serializer.Deserialize(stream) as Project;
 
-                obj.Installation.UpdateCategoryParents();
+                obj.Installation?.UpdateCategoryParents();
 
                 // A file without a name attribute gets the file name without extension, e.g.
                 // "plan.xml" becomes "plan".
