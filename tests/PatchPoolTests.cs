@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -87,6 +88,41 @@ namespace Tests
             Wait((completed, error) => pool.PutPatch(delta, "Patch1.zip", completed, error));
             Assert.Equal(Version(1, 1000), File.ReadAllBytes(pool.CompleteFilePath));
             Assert.Empty(pool.PatchInfos);
+        }
+
+        /// <summary>
+        /// Hands on to xdelta and notes the files each applied patch reads and writes.
+        /// </summary>
+        private class NotingBuilder : IPatchBuilder
+        {
+            public readonly List<string> Files = new List<string>();
+            private readonly XdeltaPatchBuilder builder = new XdeltaPatchBuilder("xdelta3");
+
+            public void CreateDeltaFromFiles(string sourcePath1, string sourcePath2, string deltaPath, Action onCompleted, Action<Exception> onError) =>
+                builder.CreateDeltaFromFiles(sourcePath1, sourcePath2, deltaPath, onCompleted, onError);
+
+            public void AddDeltaToFile(string sourcePath, string deltaPath, string targetPath, Action onCompleted, Action<Exception> onError)
+            {
+                Files.AddRange(new[] { deltaPath, targetPath });
+                builder.AddDeltaToFile(sourcePath, deltaPath, targetPath, onCompleted, onError);
+            }
+        }
+
+        [Fact]
+        public void A_patch_that_fails_is_reported_and_no_temporary_file_stays()
+        {
+            var noting = new NotingBuilder();
+            var pool = new PatchPool(folder, noting);
+            pool.PutFile(new MemoryStream(Version(0, 100)));
+            var delta = Delta(Version(0, 100), Version(1, 100));
+            Wait((completed, error) => pool.PutPatch(delta, "Patch1.zip", completed, error));
+
+            // Bytes that are no delta: the overload without callbacks throws, and the pool stays.
+            Assert.Throws<ApplicationException>(() => pool.PutPatch(new MemoryStream(new byte[10]), "Patch2.zip"));
+            Assert.Equal(Version(1, 100), File.ReadAllBytes(pool.CompleteFilePath));
+            Assert.Equal("1", pool.LastPatchId);
+            Assert.Equal(4, noting.Files.Count);
+            Assert.All(noting.Files, path => Assert.False(File.Exists(path)));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using Ionic.Zip;
 using PatchServiceStandIn;
 using Xunit;
@@ -95,6 +97,16 @@ namespace Tests
             Assert.Equal(Version(1), File.ReadAllText(downloaded));
         }
 
+        /// <summary>
+        /// The context of a thread that is blocked: what is posted to it does not run.
+        /// </summary>
+        private class BlockedThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+            }
+        }
+
         [Fact]
         public void Extracts_uploads_downloads_and_applies_a_patch()
         {
@@ -102,9 +114,18 @@ namespace Tests
             Worker(1, LocalFile("v1.txt", 1), LocalFile("v2.txt", 2), patch).PerformOperationBlocking(PatchWorker.Operation.ExtractAndUploadPatch);
             Assert.Equal(File.ReadAllText(patch), ZipEntryText("Patch1.zip"));
 
-            // In place: the target itself is patched.
+            // In place: the target itself is patched. Called as from a window's thread, whose posted
+            // work waits while the call blocks it.
             var inPlace = LocalFile("in place.txt", 1);
-            Worker(1, target: inPlace).DownloadAndApplyPatch();
+            Exception error = null;
+            var windowThread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new BlockedThreadContext());
+                error = Record.Exception(() => Worker(1, target: inPlace).DownloadAndApplyPatch());
+            });
+            windowThread.Start();
+            Assert.True(windowThread.Join(60000));
+            Assert.Null(error);
             Assert.Equal(Version(2), File.ReadAllText(inPlace));
 
             // To another file: the source stays as it was.
@@ -153,7 +174,13 @@ namespace Tests
             Assert.Equal(0, unreachable.PerformOperationBlocking(PatchWorker.Operation.GetLastPatchId, e => unreachableError = e));
             Assert.NotNull(unreachableError);
 
+            // A download that fails reports the service's answer and keeps the file that was there.
             var target = LocalFile("target.txt", 1);
+            Exception downloadError = null;
+            Worker(target: target).PerformOperationBlocking(PatchWorker.Operation.DownloadFile, e => downloadError = e);
+            Assert.IsType<WebException>(downloadError);
+            Assert.Equal(Version(1), File.ReadAllText(target));
+
             Worker(5, target: target).PerformOperationBlocking(PatchWorker.Operation.DownloadAndApplyPatch, e => missingError = e);
             Assert.NotNull(missingError);
             Assert.Equal(Version(1), File.ReadAllText(target));

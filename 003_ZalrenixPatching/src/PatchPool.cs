@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Threading;
 
 namespace Zalrenix.Patching
 {
@@ -81,15 +82,23 @@ namespace Zalrenix.Patching
 
         public void PutPatch(Stream stream, string newPatchId)
         {
-            PutPatch(stream, newPatchId, () => { }, e => { });
+            // Waits for the builder, so that its error reaches the caller as an exception.
+            Exception error = null;
+            using (var done = new ManualResetEvent(false))
+            {
+                PutPatch(stream, newPatchId, () => done.Set(), e => { error = e; done.Set(); });
+                done.WaitOne();
+            }
+            if (error != null)
+                throw error;
         }
 
         public void PutPatch(Stream stream, string newPatchId, Action onCompleted, Action<Exception> onError)
         {
             var tempFileName = Path.GetTempFileName();
             CopyStreamToFile(stream, tempFileName);
-            // The temporary copy is deleted only on success; after an error it stays on disk.
-            PutPatch(tempFileName, newPatchId, () => { File.Delete(tempFileName); onCompleted(); }, onError);
+            // The temporary copy is deleted after success and after an error alike.
+            PutPatch(tempFileName, newPatchId, () => { File.Delete(tempFileName); onCompleted(); }, e => { File.Delete(tempFileName); onError(e); });
         }
 
         private void PutPatch(string sourcePath, string newPatchId, Action onCompleted, Action<Exception> onError)
@@ -97,18 +106,29 @@ namespace Zalrenix.Patching
             if (!this.CompleteFileExists) throw new InvalidOperationException("Complete file does not exist. Patch cannot be added.");
             var tempFileName = Path.GetTempFileName();
             // The complete archive is replaced only after the builder succeeds, and the patch is
-            // stored after that, so a failed build leaves both untouched.
+            // stored after that, so a failed build leaves both untouched. The temporary file is
+            // deleted either way, and an error after the build reaches onError too.
+            Action<Exception> onFailed = e => { DeleteFile(tempFileName); onError(e); };
             patchBuilder.AddDeltaToFile(CompleteFilePath, sourcePath, tempFileName, () =>
             {
-                CopyFile(tempFileName, CompleteFilePath);
-                // Patch file name is newPatchId itself, so a caller must pass prefix and extension
-                // or PatchInfo throws.
-                var patchInfo = GetPatchInfo(newPatchId);
-                CopyFile(sourcePath, patchInfo.PatchPath);
-                PatchInfos.Add(patchInfo);
-                OptimizePool();
+                try
+                {
+                    CopyFile(tempFileName, CompleteFilePath);
+                    DeleteFile(tempFileName);
+                    // Patch file name is newPatchId itself, so a caller must pass prefix and extension
+                    // or PatchInfo throws.
+                    var patchInfo = GetPatchInfo(newPatchId);
+                    CopyFile(sourcePath, patchInfo.PatchPath);
+                    PatchInfos.Add(patchInfo);
+                    OptimizePool();
+                }
+                catch (Exception x)
+                {
+                    onFailed(x);
+                    return;
+                }
                 onCompleted();
-            }, onError);
+            }, onFailed);
         }
 
         private void CopyStreamToFile(Stream sourceStream, string targetPath)

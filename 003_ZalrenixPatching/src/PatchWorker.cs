@@ -146,19 +146,30 @@ namespace Zalrenix.Patching
             Exception error = null;
             var resetEvent = new AutoResetEvent(false);
 
-            PerformOperation(operation, x =>
+            // Started without the caller's synchronization context, so that completions are not
+            // posted to the thread that waits below, such as a window's thread.
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
             {
-                result = x is int ? (int)x : 0;
-                resetEvent.Set();
-            }, e =>
+                PerformOperation(operation, x =>
+                {
+                    result = x is int ? (int)x : 0;
+                    resetEvent.Set();
+                }, e =>
+                {
+                    // Only the caller's own handler takes the error; otherwise it is thrown below.
+                    if (onError != null)
+                        onError(e);
+                    else
+                        error = e;
+                    resetEvent.Set();
+                });
+            }
+            finally
             {
-                // Only the caller's own handler takes the error; otherwise it is thrown below.
-                if (onError != null)
-                    onError(e);
-                else
-                    error = e;
-                resetEvent.Set();
-            });
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
 
             resetEvent.WaitOne();
             if (error != null)
@@ -208,7 +219,7 @@ namespace Zalrenix.Patching
             }
             catch (Exception x)
             {
-                HandleError(x, onError);
+                HandleOrThrowError(x, onError);
             }
         }
 
@@ -295,6 +306,7 @@ namespace Zalrenix.Patching
             var client = GetPatchServiceClient();
             var request = new GetPatchPoolDetailsRequest { PoolName = PoolName };
             var response = client.GetPatchPoolDetails(request);
+            client.Close();
             return response;
         }
 
@@ -305,6 +317,7 @@ namespace Zalrenix.Patching
             var webClient = CreateWebClient();
             webClient.DownloadStringCompleted += (s, e) =>
             {
+                webClient.Dispose();
                 try
                 {
                     if (string.IsNullOrEmpty(e.Result))
@@ -347,9 +360,13 @@ namespace Zalrenix.Patching
             var webClient = CreateWebClient();
             webClient.DownloadFileCompleted += (s, e) =>
             {
+                webClient.Dispose();
                 DoProgressCompleted();
                 try
                 {
+                    // A failed download leaves the local file as it was.
+                    if (e.Error != null)
+                        throw e.Error;
                     if (File.Exists(localPath))
                         File.Delete(localPath);
                     UncompressFile(localZipPath, remoteFileName, localPath);
@@ -397,6 +414,7 @@ namespace Zalrenix.Patching
             var webClient = CreateWebClient();
             webClient.UploadFileCompleted += (s, e) =>
             {
+                webClient.Dispose();
                 if (e.Error != null)
                     HandleError(e.Error, onError);
                 else
@@ -419,6 +437,7 @@ namespace Zalrenix.Patching
                 {
                     client.UploadFile(Path.GetFileName(path), stream.Length, PoolName, stream);
                 }
+                client.Close();
                 onCompleted(null);
             }
             catch (Exception x)
