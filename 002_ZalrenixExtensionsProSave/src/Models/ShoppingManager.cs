@@ -33,11 +33,11 @@ namespace Zalrenix.Extensions.ProSave.Models
 
         public Uri UploadBasket(Basket basket)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             // Relative path resolves against baseUri; without a trailing slash the last segment of
             // the base path is replaced.
             var address = new Uri(this.baseUri, "api/external/pscreateupdatebasket");
-            var formDataContent = new MultipartFormDataContent();
+            using var formDataContent = new MultipartFormDataContent();
             var basketDictionary = basket.ToDictionary();
 
             AddFormDataValue(formDataContent, "appID", this.appId);
@@ -46,7 +46,7 @@ namespace Zalrenix.Extensions.ProSave.Models
             AddFormDataValues(formDataContent, basketDictionary);
 
             // Blocks on the async call; a failed request surfaces as an AggregateException.
-            var response = client.PostAsync(address, formDataContent).Result;
+            using var response = client.PostAsync(address, formDataContent).Result;
             
             if (!response.IsSuccessStatusCode)
             {
