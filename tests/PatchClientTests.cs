@@ -127,35 +127,49 @@ namespace Tests
             Assert.Equal(-1, OnWindowThread(() => Run("/o=DownloadPatch", "/u=" + url, "/f=demo", "/i=9", "/p=" + Path.Combine(folder, "patch9.zip"))));
         }
 
+        /// <summary>
+        /// Opens the window on the worker, runs the operation picked in it, and answers the Patch Id
+        /// box once Run is usable again.
+        /// </summary>
+        private static string RunInWindow(PatchWorker worker, PatchWorker.Operation operation) => OnWindowThread(() =>
+        {
+            var form = new PatchWorkerForm(worker);
+            Control Find(string name) => form.Controls.Find(name, false).Single();
+            var runButton = (Button)Find("runButton");
+            var text = "";
+            ((ComboBox)Find("operationComboBox")).SelectedItem = operation;
+            form.Shown += (s, e) => runButton.PerformClick();
+            // A timer closes the form, so that the close comes from the form's own loop: closed inside
+            // a DoEvents of the form, Mono's loop loses the quit message and Application.Run never returns.
+            var closer = new System.Windows.Forms.Timer { Interval = 200 };
+            closer.Tick += (s, e) =>
+            {
+                closer.Stop();
+                text = Find("patchIdTextBox").Text;
+                form.Close();
+            };
+            runButton.EnabledChanged += (s, e) => { if (runButton.Enabled) closer.Start(); };
+
+            Application.Run(form);
+            return text;
+        });
+
         [Fact]
         public void Window_runs_the_picked_operation_and_shows_the_new_id()
         {
             OnWindowThread(() => CreatePool());
             var worker = new PatchWorker(url, "demo", new XdeltaPatchBuilder("xdelta3")) { SourcePath = Path.Combine(folder, "v2.txt"), TargetPath = Path.Combine(folder, "v3.txt") };
-            var patchIdText = OnWindowThread(() =>
-            {
-                var form = new PatchWorkerForm(worker);
-                Control Find(string name) => form.Controls.Find(name, false).Single();
-                var runButton = (Button)Find("runButton");
-                var text = "";
-                ((ComboBox)Find("operationComboBox")).SelectedItem = PatchWorker.Operation.CreateDeltaPatch;
-                form.Shown += (s, e) => runButton.PerformClick();
-                // The form is closed once its loop is idle: closed inside the DoEvents of the form's
-                // completion, Mono's loop loses the quit message and Application.Run never returns.
-                runButton.EnabledChanged += (s, e) => { if (runButton.Enabled) Application.Idle += CloseWhenIdle; };
-                void CloseWhenIdle(object s, EventArgs e)
-                {
-                    Application.Idle -= CloseWhenIdle;
-                    text = Find("patchIdTextBox").Text;
-                    form.Close();
-                }
-
-                Application.Run(form);
-                return text;
-            });
-
+            Assert.Equal("3", RunInWindow(worker, PatchWorker.Operation.CreateDeltaPatch));
             Assert.Equal(3, worker.PatchId);
-            Assert.Equal("3", patchIdText);
+
+            // A large download, whose many progress events come in while the window runs its events.
+            var large = new byte[30000000];
+            new Random(1).NextBytes(large);
+            File.WriteAllBytes(Path.Combine(folder, "large.bin"), large);
+            var download = new PatchWorker(url, "large", null) { SourcePath = Path.Combine(folder, "large.bin"), TargetPath = Path.Combine(folder, "large copy.bin") };
+            OnWindowThread(() => download.PerformOperationBlocking(PatchWorker.Operation.UploadFile));
+            RunInWindow(download, PatchWorker.Operation.DownloadFile);
+            Assert.Equal(large, File.ReadAllBytes(download.TargetPath));
         }
 
         [Fact]

@@ -8,6 +8,7 @@ namespace PatchClient
 	public partial class PatchWorkerForm : Form
 	{
 		PatchWorker patchWorker;
+		bool doingProgressEvents;
 
 		public PatchWorkerForm()
 		{
@@ -26,6 +27,8 @@ namespace PatchClient
 			this.patchWorker = patchWorker;
 			patchWorkerBindingSource.DataSource = patchWorker;
 			patchWorker.ProgressChanged += new EventHandler<ProgressChangedEventArgs>(patchWorker_ProgressChanged);
+			// A closed form takes no more progress, and the worker no longer holds it.
+			FormClosed += (s, e) => patchWorker.ProgressChanged -= patchWorker_ProgressChanged;
 		}
 
 		/// <summary>
@@ -41,7 +44,14 @@ namespace PatchClient
 					progressBar.Style = e.ProgressPercentage < 0 ? ProgressBarStyle.Marquee : ProgressBarStyle.Blocks;
 					progressBar.Value = value;
 					Update();
-					Application.DoEvents();
+					// Progress that comes in while the events run updates the bar without running
+					// them again, so that many progress events don't nest until the stack overflows.
+					if (!doingProgressEvents)
+					{
+						doingProgressEvents = true;
+						Application.DoEvents();
+						doingProgressEvents = false;
+					}
 				}));
 		}
 
@@ -62,10 +72,13 @@ namespace PatchClient
 
 		private string PickFile(FileDialog dialog, string fileName)
 		{
-			dialog.FileName = fileName;
-			if (dialog.ShowDialog() == DialogResult.OK)
+			using (dialog)
 			{
-				return dialog.FileName;
+				dialog.FileName = fileName;
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					return dialog.FileName;
+				}
 			}
 
 			return fileName;
