@@ -128,10 +128,10 @@ namespace Tests
         }
 
         /// <summary>
-        /// Opens the window on the worker, runs the operation picked in it, and answers the Patch Id
-        /// box once Run is usable again.
+        /// Opens the window on the worker, runs the operation picked in it as often as asked, and
+        /// answers the Patch Id box once Run is usable again after the last run.
         /// </summary>
-        private static string RunInWindow(PatchWorker worker, PatchWorker.Operation operation) => OnWindowThread(() =>
+        private static string RunInWindow(PatchWorker worker, PatchWorker.Operation operation, int runs = 1) => OnWindowThread(() =>
         {
             var form = new PatchWorkerForm(worker);
             Control Find(string name) => form.Controls.Find(name, false).Single();
@@ -139,16 +139,22 @@ namespace Tests
             var text = "";
             ((ComboBox)Find("operationComboBox")).SelectedItem = operation;
             form.Shown += (s, e) => runButton.PerformClick();
-            // A timer closes the form, so that the close comes from the form's own loop: closed inside
-            // a DoEvents of the form, Mono's loop loses the quit message and Application.Run never returns.
-            var closer = new System.Windows.Forms.Timer { Interval = 200 };
-            closer.Tick += (s, e) =>
+            // A timer clicks again and closes the form, so that these come from the form's own loop
+            // as a user's do: closed inside a DoEvents of the form, Mono's loop loses the quit
+            // message and Application.Run never returns.
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
             {
-                closer.Stop();
-                text = Find("patchIdTextBox").Text;
-                form.Close();
+                timer.Stop();
+                if (--runs > 0)
+                    runButton.PerformClick();
+                else
+                {
+                    text = Find("patchIdTextBox").Text;
+                    form.Close();
+                }
             };
-            runButton.EnabledChanged += (s, e) => { if (runButton.Enabled) closer.Start(); };
+            runButton.EnabledChanged += (s, e) => { if (runButton.Enabled) timer.Start(); };
 
             Application.Run(form);
             return text;
@@ -161,6 +167,9 @@ namespace Tests
             var worker = new PatchWorker(url, "demo", new XdeltaPatchBuilder("xdelta3")) { SourcePath = Path.Combine(folder, "v2.txt"), TargetPath = Path.Combine(folder, "v3.txt") };
             Assert.Equal("3", RunInWindow(worker, PatchWorker.Operation.CreateDeltaPatch));
             Assert.Equal(3, worker.PatchId);
+
+            // The service's answers come in while the window's thread waits for them.
+            RunInWindow(worker, PatchWorker.Operation.GetNextPatchId, 40);
 
             // A large download, whose many progress events come in while the window runs its events.
             var large = new byte[30000000];

@@ -111,6 +111,24 @@ namespace Zalrenix.Patching
             return client;
         }
 
+        /// <summary>
+        /// Runs a call that waits for its own completion without the caller's synchronization
+        /// context: a completion posted there, such as to a window's thread, waits for the call.
+        /// </summary>
+        static void RunWithoutSynchronizationContext(Action call)
+        {
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                call();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
+
         Uri BuildUri(string format, params object[] args)
         {
             return new Uri(ServiceUrl + "/" + string.Format(format, args), UriKind.Absolute);
@@ -147,29 +165,20 @@ namespace Zalrenix.Patching
             var resetEvent = new AutoResetEvent(false);
 
             // Started without the caller's synchronization context, so that completions are not
-            // posted to the thread that waits below, such as a window's thread.
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            try
+            // posted to the thread that waits below.
+            RunWithoutSynchronizationContext(() => PerformOperation(operation, x =>
             {
-                PerformOperation(operation, x =>
-                {
-                    result = x is int ? (int)x : 0;
-                    resetEvent.Set();
-                }, e =>
-                {
-                    // Only the caller's own handler takes the error; otherwise it is thrown below.
-                    if (onError != null)
-                        onError(e);
-                    else
-                        error = e;
-                    resetEvent.Set();
-                });
-            }
-            finally
+                result = x is int ? (int)x : 0;
+                resetEvent.Set();
+            }, e =>
             {
-                SynchronizationContext.SetSynchronizationContext(context);
-            }
+                // Only the caller's own handler takes the error; otherwise it is thrown below.
+                if (onError != null)
+                    onError(e);
+                else
+                    error = e;
+                resetEvent.Set();
+            }));
 
             resetEvent.WaitOne();
             if (error != null)
@@ -305,7 +314,8 @@ namespace Zalrenix.Patching
         {
             var client = GetPatchServiceClient();
             var request = new GetPatchPoolDetailsRequest { PoolName = PoolName };
-            var response = client.GetPatchPoolDetails(request);
+            GetPatchPoolDetailsResponse response = null;
+            RunWithoutSynchronizationContext(() => response = client.GetPatchPoolDetails(request));
             client.Close();
             return response;
         }
@@ -435,7 +445,7 @@ namespace Zalrenix.Patching
             {
                 using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
-                    client.UploadFile(Path.GetFileName(path), stream.Length, PoolName, stream);
+                    RunWithoutSynchronizationContext(() => client.UploadFile(Path.GetFileName(path), stream.Length, PoolName, stream));
                 }
                 client.Close();
                 onCompleted(null);
