@@ -132,7 +132,7 @@ namespace Tests
 
             var error = ExtensionResponse.Parse("3;failed; badly");
             Assert.Equal(3, error.ErrorCode);
-            Assert.Equal("failed; badly", error.ErrodeMessage);
+            Assert.Equal("failed; badly", error.ErrorMessage);
             Assert.Equal("3;failed; badly", error.ToString());
 
             Assert.Throws<ArgumentException>(() => ExtensionResponse.Parse("no separator"));

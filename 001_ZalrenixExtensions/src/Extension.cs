@@ -48,11 +48,11 @@ namespace Zalrenix.Extensions
         public string GetIcon16Data()
         {
             using (var stream = GetResourceStream(Icon16DataResourceName))
-            using (var sr = new BinaryReader(stream))
+            using (var reader = new BinaryReader(stream))
             {
                 // Stream length is cast to int, so an icon resource must be under 2 GB; a missing
                 // resource name makes the stream null and the reader throws.
-                var bytes = sr.ReadBytes((int)stream.Length);
+                var bytes = reader.ReadBytes((int)stream.Length);
                 // Hex text without separators, e.g. bytes 0x0A 0xFF become "0AFF".
                 return BitConverter.ToString(bytes).Replace("-", string.Empty);
             }
@@ -61,9 +61,9 @@ namespace Zalrenix.Extensions
         public string GetIcon32Data()
         {
             using (var stream = GetResourceStream(Icon32DataResourceName))
-            using (var sr = new BinaryReader(stream))
+            using (var reader = new BinaryReader(stream))
             {
-                var bytes = sr.ReadBytes((int)stream.Length);
+                var bytes = reader.ReadBytes((int)stream.Length);
                 return BitConverter.ToString(bytes).Replace("-", string.Empty);
             }
         }

@@ -9,7 +9,7 @@ namespace Zalrenix.Extensions
     {
         public string Data;
         public int ErrorCode;
-        public string ErrodeMessage;
+        public string ErrorMessage;
 
         public static ExtensionResponse CreateResult(string data) => new ExtensionResponse
         {
@@ -20,7 +20,7 @@ namespace Zalrenix.Extensions
         public static ExtensionResponse CreateError(int code, string message) => new ExtensionResponse
         {
             ErrorCode = code,
-            ErrodeMessage = message
+            ErrorMessage = message
         };
 
         public static ExtensionResponse Parse(string value)
@@ -41,6 +41,6 @@ namespace Zalrenix.Extensions
             return code == 0 ? CreateResult(message) : CreateError(code, message);
         }
 
-        public override string ToString() => $"{ErrorCode};{(ErrorCode == 0 ? Data : ErrodeMessage)}";
+        public override string ToString() => $"{ErrorCode};{(ErrorCode == 0 ? Data : ErrorMessage)}";
     }
 }

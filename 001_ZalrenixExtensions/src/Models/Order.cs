@@ -24,8 +24,7 @@ namespace Zalrenix.Extensions.Models
             {
                 // Root element must be <Order>; malformed XML throws InvalidOperationException,
                 // which the manager reports as code 1.
-                var order = xmlSerializer.Deserialize(reader) as Order;
-                return order;
+                return xmlSerializer.Deserialize(reader) as Order;
             }
         }
 
