@@ -50,8 +50,7 @@ namespace Zalrenix.Extensions.ProSave.Models
                         NumberGroupSeparator = string.Empty
                     };
 
-                var result = Convert.ToDouble(value).ToString(format);
-                return result;
+                return Convert.ToDouble(value).ToString(format);
             }
 
             return value.ToString();
