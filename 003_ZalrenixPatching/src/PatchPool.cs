@@ -29,7 +29,7 @@ namespace Zalrenix.Patching
                 PatchInfos.Add(new PatchInfo(patchFilePath));
         }
 
-        public string CompleteFilePath { get { return Path.Combine(PoolPath, "Complete" + ".zip"); } }
+        public string CompleteFilePath { get { return Path.Combine(PoolPath, "Complete.zip"); } }
 
         public bool CompleteFileExists { get { return File.Exists(CompleteFilePath); } }
 

@@ -106,9 +106,7 @@ namespace Zalrenix.Patching
 
             var endpoint = new System.ServiceModel.EndpointAddress(remoteAddress);
 
-            var client = new PatchServiceClient(binding, endpoint);
-
-            return client;
+            return new PatchServiceClient(binding, endpoint);
         }
 
         /// <summary>
