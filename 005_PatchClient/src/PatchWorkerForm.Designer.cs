@@ -45,7 +45,7 @@ namespace PatchClient
 			this.patchIdLabel = new System.Windows.Forms.Label();
 			this.progressBar = new System.Windows.Forms.ProgressBar();
 			this.operationComboBox = new System.Windows.Forms.ComboBox();
-			this.label1 = new System.Windows.Forms.Label();
+			this.operationLabel = new System.Windows.Forms.Label();
 			this.runButton = new System.Windows.Forms.Button();
 			((System.ComponentModel.ISupportInitialize)(this.patchWorkerBindingSource)).BeginInit();
 			this.SuspendLayout();
@@ -187,14 +187,14 @@ namespace PatchClient
 			this.operationComboBox.Size = new System.Drawing.Size(279, 21);
 			this.operationComboBox.TabIndex = 14;
 			// 
-			// label1
+			// operationLabel
 			// 
-			this.label1.AutoSize = true;
-			this.label1.Location = new System.Drawing.Point(9, 165);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(53, 13);
-			this.label1.TabIndex = 13;
-			this.label1.Text = "&Operation";
+			this.operationLabel.AutoSize = true;
+			this.operationLabel.Location = new System.Drawing.Point(9, 165);
+			this.operationLabel.Name = "operationLabel";
+			this.operationLabel.Size = new System.Drawing.Size(53, 13);
+			this.operationLabel.TabIndex = 13;
+			this.operationLabel.Text = "&Operation";
 			// 
 			// runButton
 			// 
@@ -212,7 +212,7 @@ namespace PatchClient
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(384, 274);
 			this.Controls.Add(this.runButton);
-			this.Controls.Add(this.label1);
+			this.Controls.Add(this.operationLabel);
 			this.Controls.Add(this.operationComboBox);
 			this.Controls.Add(this.progressBar);
 			this.Controls.Add(this.patchIdTextBox);
@@ -256,7 +256,7 @@ namespace PatchClient
 		private System.Windows.Forms.BindingSource patchWorkerBindingSource;
 		private System.Windows.Forms.ProgressBar progressBar;
 		private System.Windows.Forms.ComboBox operationComboBox;
-		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Label operationLabel;
 		private System.Windows.Forms.Button runButton;
 	}
 }

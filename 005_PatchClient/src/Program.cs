@@ -385,9 +385,9 @@ namespace PatchClient
 
 		private static PatchWorker GetPatchWorker(Options options)
 		{
-			var patchbuilder = new XdeltaPatchBuilder("Zalrenix.Patching.Xdelta.bin");
+			var patchBuilder = new XdeltaPatchBuilder("Zalrenix.Patching.Xdelta.bin");
 			var result =
-				new PatchWorker(options.ServiceUrl, options.PoolName, patchbuilder)
+				new PatchWorker(options.ServiceUrl, options.PoolName, patchBuilder)
 				{
 					PatchId = options.PatchId,
 					PatchPath = options.PatchPath,
