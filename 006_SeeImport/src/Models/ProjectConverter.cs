@@ -127,7 +127,7 @@ namespace SeeImport.Models
             ICollection<string> path)
         {
             // Throws if the path is empty, so a category must yield at least one name.
-            return EnsureFolder(nodes as ICollection<LegacyZalrenix.Node>, path.First(), path.Skip(1).ToList());
+            return EnsureFolder(nodes, path.First(), path.Skip(1).ToList());
         }
 
         private LegacyZalrenix.Folder EnsureFolder(

@@ -38,19 +38,19 @@ namespace SeeImport.Models.Caddy
             using (var stream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 var serializer = new System.Xml.Serialization.XmlSerializer(typeof(Project));
-                // A root element of another type leaves obj null, and the next line then throws.
-                var obj = serializer.Deserialize(stream) as Project;
+                // A root element of another type leaves project null, and the next line then throws.
+                var project = serializer.Deserialize(stream) as Project;
 
-                obj.Installation?.UpdateCategoryParents();
+                project.Installation?.UpdateCategoryParents();
 
                 // A file without a name attribute gets the file name without extension, e.g.
                 // "plan.xml" becomes "plan".
-                if (string.IsNullOrEmpty(obj.Name))
+                if (string.IsNullOrEmpty(project.Name))
                 {
-                    obj.Name = Path.GetFileNameWithoutExtension(fileName);
+                    project.Name = Path.GetFileNameWithoutExtension(fileName);
                 }
 
-                return obj;
+                return project;
             }
         }
 

@@ -35,10 +35,7 @@ namespace SeeImport.Models.Caddy
             if (property == null)
                 return default(T);
             else
-            {
-                var value = property.Value;
-                return converter(value);
-            }
+                return converter(property.Value);
         }
 
         protected Property GetProperty(string name)

@@ -59,14 +59,12 @@ namespace SeeImport.Models.Zalrenix
 
         private XmlWriterSettings GetXmlWriterSettings()
         {
-            XmlWriterSettings settings = new XmlWriterSettings
+            return new XmlWriterSettings
             {
                 Indent = true,
                 OmitXmlDeclaration = true,
                 Encoding = System.Text.Encoding.ASCII
             };
-
-            return settings;
         }
 
         private void WriteToStream(Stream stream)
@@ -109,8 +107,7 @@ namespace SeeImport.Models.Zalrenix
             IEnumerable<Subject> globalSubjects = Subjects.Where(s => !s.IsLocal);
             // Copied to a list first because removing from Subjects while enumerating the query
             // would throw.
-            List<Subject> gs = globalSubjects.ToList();
-            foreach (Subject subject in gs)
+            foreach (Subject subject in globalSubjects.ToList())
             {
                 Subjects.Remove(subject);
             }
